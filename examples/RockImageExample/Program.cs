@@ -9,6 +9,7 @@ namespace RockImageExample
 {
     public static class Program
     {
+        [STAThread]
         public static int Main(string[] args)
         {
             if (args.Length < 2)
