@@ -17,14 +17,12 @@ namespace AxROCKIMAGELib
 
         public virtual void Click()
         {
-            System.EventArgs e = new System.EventArgs();
-            parent.RaiseOnClickEvent(parent, e);
+            parent.RaiseOnClickEvent(parent, new System.EventArgs());
         }
 
         public virtual void DblClick()
         {
-            System.EventArgs e = new System.EventArgs();
-            parent.RaiseOnDblClick(parent, e);
+            parent.RaiseOnDblClick(parent, new System.EventArgs());
         }
 
     }
@@ -48,7 +46,7 @@ namespace AxROCKIMAGELib
             {
                 if (ocx == null)
                     throw new AxHost.InvalidActiveXStateException("BitmapHandle", AxHost.ActiveXInvokeKind.PropertyGet);
-                return (int)ocx.BitmapHandle;
+                return ocx.BitmapHandle;
             }
             set
             {
@@ -70,7 +68,7 @@ namespace AxROCKIMAGELib
             {
                 if (ocx == null)
                     throw new AxHost.InvalidActiveXStateException("CtlTag", AxHost.ActiveXInvokeKind.PropertyGet);
-                return (short)ocx.Tag;
+                return ocx.Tag;
             }
             set
             {
@@ -106,16 +104,14 @@ namespace AxROCKIMAGELib
         {
             if (ocx == null)
                 throw new AxHost.InvalidActiveXStateException("GetScale", AxHost.ActiveXInvokeKind.MethodInvoke);
-            double ret = (double)ocx.GetScale();
-            return ret;
+            return ocx.GetScale();
         }
 
         public virtual string GetImageFile()
         {
             if (ocx == null)
                 throw new AxHost.InvalidActiveXStateException("GetImageFile", AxHost.ActiveXInvokeKind.MethodInvoke);
-            string ret = (string)ocx.GetImageFile();
-            return ret;
+            return ocx.GetImageFile();
         }
 
         public virtual void ZoomFit()
@@ -318,8 +314,7 @@ namespace AxROCKIMAGELib
         {
             if (ocx == null)
                 throw new AxHost.InvalidActiveXStateException("Is3DView", AxHost.ActiveXInvokeKind.MethodInvoke);
-            bool ret = (bool)ocx.Is3DView();
-            return ret;
+            return ocx.Is3DView();
         }
 
 		/// <summary>
